@@ -404,6 +404,7 @@ namespace QQSkinLib
 
             BufferedGraphicsContext context = BufferedGraphicsManager.Current;
             BufferedGraphics g2 = context.Allocate(g, this.TitleRectanle);
+            g2.Graphics.Transform = new Matrix(1, 0, 0, 1, -this.TitleRectanle.X, -this.TitleRectanle.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
             g2.Graphics.Clear(Color.White);
             if (FormBackGround != null)
             {
@@ -431,6 +432,7 @@ namespace QQSkinLib
         {
             BufferedGraphicsContext context = BufferedGraphicsManager.Current;
             BufferedGraphics g2 = context.Allocate(g, this.ButtonRectangle);
+            g2.Graphics.Transform = new Matrix(1, 0, 0, 1, -this.ButtonRectangle.X, -this.ButtonRectangle.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
             g2.Graphics.Clear(Color.White);
             if (FormBackGround != null)
             {
@@ -555,6 +557,7 @@ namespace QQSkinLib
             {
                 BufferedGraphicsContext context = BufferedGraphicsManager.Current;
                 BufferedGraphics g2 = context.Allocate(g, rect);
+                g2.Graphics.Transform = new Matrix(1, 0, 0, 1, -rect.X, -rect.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
                 g2.Graphics.Clear(Color.White);
                 if (FormBackGround != null)
                 {
@@ -581,7 +584,7 @@ namespace QQSkinLib
         #endregion
 
         #region 资源
-        System.IO.Stream GetResource(string ResourceName)
+        internal static System.IO.Stream GetResource(string ResourceName)
         {
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
             string asmname = asm.GetName().Name;
