@@ -1,0 +1,139 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using UploadData;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace UploadData.Tests
+{
+    // 更新程序的三件事：按客户端写下的 Version.info，由 Program.Main 运行 frmMain
+    public class UpdaterTests : IDisposable
+    {
+        static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        readonly string work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        readonly string home = Environment.CurrentDirectory;
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = this.home;
+            Directory.Delete(this.work, true);
+        }
+
+        [Fact]
+        public void NewerVersionDownloadsClientOverOldOneDeletesInfoAndStartsIt()
+        {
+            string served = Path.Combine(this.work, "served", "releases", "Update");
+            Directory.CreateDirectory(served);
+            File.Copy(Path.Combine(Bin, "Client.exe"), Path.Combine(served, "Client.exe"));
+            string client = this.WriteInfo("1.0☆1.1", new byte[] { 1, 2, 3 });
+            int port;
+            using (Process server = StartServer(Path.Combine(this.work, "served"), out port))
+            {
+                try
+                {
+                    Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port + "/");
+                    this.RunUpdater(null);
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
+            Assert.Equal(File.ReadAllBytes(Path.Combine(served, "Client.exe")), File.ReadAllBytes(client));
+            Assert.False(File.Exists(Path.Combine(this.work, "Version.info")));
+            AssertStarted(client);
+        }
+
+        [Fact]
+        public void SameVersionStartsClientAndDownloadsNothing()
+        {
+            // 多一个字节的客户端：若被下载覆盖，字节就会变
+            byte[] old = File.ReadAllBytes(Path.Combine(Bin, "Client.exe")).Concat(new byte[] { 0 }).ToArray();
+            string client = this.WriteInfo("1.1☆1.1", old);
+            this.RunUpdater(null);
+            AssertStarted(client);
+            Assert.Equal(old, File.ReadAllBytes(client));
+            Assert.True(File.Exists(Path.Combine(this.work, "Version.info")));
+        }
+
+        [Fact]
+        public void WithoutVersionInfoWarnsAndLeavesFolderAsItWas()
+        {
+            string caption = null, message = null;
+            this.RunUpdater(() =>
+            {
+                // 模态提示框：看过后关掉它
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Text == "提示").ToList())
+                    {
+                        caption = f.Text;
+                        message = (string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+                        f.Close();
+                    }
+                };
+                timer.Start();
+            });
+            Assert.Equal("提示", caption);
+            Assert.Equal("更新程序请勿单独使用！", message);
+            Assert.Empty(Directory.GetFileSystemEntries(this.work));
+        }
+
+        // 客户端放在 app 下，Version.info 写在工作目录：当前☆最新☆客户端路径
+        string WriteInfo(string versions, byte[] clientBytes)
+        {
+            string client = Path.Combine(Directory.CreateDirectory(Path.Combine(this.work, "app")).FullName, "Client.exe");
+            File.WriteAllBytes(client, clientBytes);
+            File.WriteAllText(Path.Combine(this.work, "Version.info"), versions + "☆" + client);
+            return client;
+        }
+
+        // 在工作目录中按 Program.Main 运行更新程序，直到它退出
+        void RunUpdater(Action beforeRun)
+        {
+            Environment.CurrentDirectory = this.work;
+            UiThread.Run(() =>
+            {
+                if (beforeRun != null)
+                {
+                    beforeRun();
+                }
+                typeof(frmMain).Assembly.EntryPoint.Invoke(null, null);
+            });
+        }
+
+        // 桩客户端启动后在它的目录里写下 Client.log
+        static void AssertStarted(string client)
+        {
+            string log = Path.Combine(Path.GetDirectoryName(client), "Client.log");
+            for (int i = 0; i < 300 && !File.Exists(log); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(File.Exists(log), "客户端没有启动");
+        }
+
+        static Process StartServer(string folder, out int port)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Process server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "UpdateServer.exe") + "\" \"" + folder + "\" " + port)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            server.StandardOutput.ReadLine();
+            return server;
+        }
+    }
+}
