@@ -305,7 +305,8 @@ namespace QQSkinLib
                     break;
                 case 0x203:
                     {
-                        if (this.TitleRectanle.Contains(new Point(Control.MousePosition.X - this.Left, Control.MousePosition.Y - this.Top)))
+                        //与 WmNcHitTest 一样用 PointToClient（Mono 下 Left/Top 可能与窗口实际位置不符）
+                        if (this.TitleRectanle.Contains(this.PointToClient(Control.MousePosition)))
                         {
                             if (this.WindowState == FormWindowState.Maximized)
                             {

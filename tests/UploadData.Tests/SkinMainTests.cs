@@ -14,7 +14,7 @@ namespace UploadData.Tests
         // 可从外面按鼠标、发消息的皮肤窗体
         class Skin : SkinMain
         {
-            public void Move(Point p)
+            public new void Move(Point p)
             {
                 this.OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
             }
