@@ -55,6 +55,13 @@ namespace UploadData
 
         void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            //下载失败：保留 Version.info 以便重试，不启动缺失或不完整的客户端
+            if (e.Error != null)
+            {
+                MessageBox.Show("更新失败：" + e.Error.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Application.Exit();
+                return;
+            }
             File.Delete("Version.info");
             System.Diagnostics.Process.Start(StartPath);
             Application.Exit();
