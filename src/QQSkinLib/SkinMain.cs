@@ -153,7 +153,10 @@ namespace QQSkinLib
             set
             {
                 _isParentForm = value;
-                ParentClass.ParentSM = this;
+                if (value)
+                {
+                    ParentClass.ParentSM = this;
+                }
             }
         }
 

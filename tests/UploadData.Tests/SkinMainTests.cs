@@ -179,11 +179,14 @@ namespace UploadData.Tests
                     FormBackGroundLayout = ImageLayout.Stretch,
                     IsParentForm = true
                 };
+                // IsParentForm 设为 false（设计器为子窗体这样写）的窗体不成为父窗体
+                SkinMain other = new SkinMain { BackColor = Color.Red, IsParentForm = false };
                 SkinMain child = new SkinMain();
                 Assert.Same(parent.FormBackGround, child.FormBackGround);
                 Assert.Equal(new object[] { Color.Olive, 7, Color.Navy, ImageLayout.Stretch },
                              new object[] { child.BackColor, child.FormBorder, child.FormColor, child.FormBackGroundLayout });
                 parent.Dispose();
+                other.Dispose();
                 child.Dispose();
             });
         }
