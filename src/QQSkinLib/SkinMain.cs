@@ -266,14 +266,18 @@ namespace QQSkinLib
                     {
                         this.PrintBackGroundImage(gct, c.ClientRectangle, c);
                     }
+                    gct.Dispose();
                 }
             }
             Graphics g4border = Graphics.FromHwnd(this.Handle);
             this.PrintBorder(g4border);
+            g4border.Dispose();
             Graphics g4title = Graphics.FromHwnd(this.Handle);
             this.PrintTitle(g4title, new Point(Control.MousePosition.X,Control.MousePosition.Y));
+            g4title.Dispose();
             Graphics g4button = Graphics.FromHwnd(this.Handle);
             this.PrintButton(g4button);
+            g4button.Dispose();
         }
 
         protected override void OnControlAdded(ControlEventArgs e)
@@ -408,7 +412,8 @@ namespace QQSkinLib
 
             BufferedGraphicsContext context = BufferedGraphicsManager.Current;
             BufferedGraphics g2 = context.Allocate(g, this.TitleRectanle);
-            g2.Graphics.Transform = new Matrix(1, 0, 0, 1, -this.TitleRectanle.X, -this.TitleRectanle.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
+            g2.Graphics.ResetTransform();
+            g2.Graphics.TranslateTransform(-this.TitleRectanle.X, -this.TitleRectanle.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
             g2.Graphics.Clear(Color.White);
             if (FormBackGround != null)
             {
@@ -426,7 +431,9 @@ namespace QQSkinLib
                 g2.Graphics.Clear(this.BackColor);
             }
             g2.Graphics.DrawIcon(this.Icon, new Rectangle(new Point(FormBorder, FormBorder), new Size(16, 16)));
-            g2.Graphics.DrawString(this.Text, FormTitleFont, new SolidBrush(FormColor), FormBorder + 16 + FormBorder, FormBorder);
+            SolidBrush titleBrush = new SolidBrush(FormColor);
+            g2.Graphics.DrawString(this.Text, FormTitleFont, titleBrush, FormBorder + 16 + FormBorder, FormBorder);
+            titleBrush.Dispose();
 
             g2.Render();
             g2.Render(g);
@@ -436,7 +443,8 @@ namespace QQSkinLib
         {
             BufferedGraphicsContext context = BufferedGraphicsManager.Current;
             BufferedGraphics g2 = context.Allocate(g, this.ButtonRectangle);
-            g2.Graphics.Transform = new Matrix(1, 0, 0, 1, -this.ButtonRectangle.X, -this.ButtonRectangle.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
+            g2.Graphics.ResetTransform();
+            g2.Graphics.TranslateTransform(-this.ButtonRectangle.X, -this.ButtonRectangle.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
             g2.Graphics.Clear(Color.White);
             if (FormBackGround != null)
             {
@@ -538,7 +546,10 @@ namespace QQSkinLib
             {
                 g2.Graphics.Clear(this.BackColor);
             }
-            g2.Graphics.DrawPath(new Pen(FormColor), p);
+            Pen borderPen = new Pen(FormColor);
+            g2.Graphics.DrawPath(borderPen, p);
+            borderPen.Dispose();
+            p.Dispose();
             g2.Graphics.DrawPolygon(Pens.Fuchsia, FuchsiaRectangle);
             g2.Graphics.DrawPolygon(Pens.Fuchsia, FuchsiaRightTopRectangle);
             g2.Graphics.DrawPolygon(Pens.Fuchsia, FuchsiaBottomLeftRectangle);
@@ -561,7 +572,8 @@ namespace QQSkinLib
             {
                 BufferedGraphicsContext context = BufferedGraphicsManager.Current;
                 BufferedGraphics g2 = context.Allocate(g, rect);
-                g2.Graphics.Transform = new Matrix(1, 0, 0, 1, -rect.X, -rect.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
+                g2.Graphics.ResetTransform();
+                g2.Graphics.TranslateTransform(-rect.X, -rect.Y);//缓冲区按窗体坐标绘制（Mono 的缓冲区不平移原点）
                 g2.Graphics.Clear(Color.White);
                 if (FormBackGround != null)
                 {
