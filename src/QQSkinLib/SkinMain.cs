@@ -324,6 +324,10 @@ namespace QQSkinLib
                                 this.WindowState = FormWindowState.Maximized;
                             }
                         }
+                        else
+                        {
+                            base.WndProc(ref m);
+                        }
                     }
                     return;
                 default:
