@@ -412,7 +412,7 @@ namespace QQSkinLib
             TitleRectanle = new Rectangle(3, 1, this.Width - ButtonRectangle.Width, 25);
             CloseRectangle = new Rectangle(this.Width - 39, -1, 39, 20);
             MaxRectanle = new Rectangle(this.Width - 39 - 28, -1, 28, 20);
-            MinRectanle = new Rectangle(this.Width - 39 - 28 - 28, -1, 28, 20);
+            MinRectanle = new Rectangle(this.Width - 39 - 28 - (this.MaximizeBox ? 28 : 0), -1, 28, 20);//没有最大化按钮时，最小化按钮在关闭按钮旁（与 ButtonRectangle 一致）
 
             BufferedGraphicsContext context = BufferedGraphicsManager.Current;
             BufferedGraphics g2 = context.Allocate(g, this.TitleRectanle);

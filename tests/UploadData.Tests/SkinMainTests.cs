@@ -144,6 +144,13 @@ namespace UploadData.Tests
                 Pump();
                 Assert.Equal(FormWindowState.Minimized, f.WindowState);
                 f.Close();
+
+                // 只有最小化按钮时，它也画在关闭按钮旁
+                f = new Skin { Size = new Size(200, 120), FormBackGround = null, MaximizeBox = false };
+                f.Show();
+                Pump();
+                Assert.Equal(f.GetRB.MinBitNormal.GetPixel(0, 0), Pixel(f, Centre(f.MinRectanle)));
+                f.Close();
             });
         }
 
