@@ -146,8 +146,9 @@ namespace UploadData.Tests
                 f.Close();
 
                 // 只有最小化按钮时，它也画在关闭按钮旁
-                f = new Skin { Size = new Size(200, 120), FormBackGround = null, MaximizeBox = false };
-                f.Show();
+                f = Open();
+                f.MaximizeBox = false;
+                f.Invalidate();
                 Pump();
                 Assert.Equal(f.GetRB.MinBitNormal.GetPixel(0, 0), Pixel(f, Centre(f.MinRectanle)));
                 f.Close();
