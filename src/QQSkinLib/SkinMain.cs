@@ -273,7 +273,7 @@ namespace QQSkinLib
             this.PrintBorder(g4border);
             g4border.Dispose();
             Graphics g4title = Graphics.FromHwnd(this.Handle);
-            this.PrintTitle(g4title, new Point(Control.MousePosition.X,Control.MousePosition.Y));
+            this.PrintTitle(g4title, Control.MousePosition);
             g4title.Dispose();
             Graphics g4button = Graphics.FromHwnd(this.Handle);
             this.PrintButton(g4button);
