@@ -493,9 +493,8 @@ namespace QQSkinLib
         /// <param name="g"></param>
         public void PrintBorder(Graphics g)
         {
-            Form f = this;
-            int w = f.Width;
-            int h = f.Height;
+            int w = this.Width;
+            int h = this.Height;
             GraphicsPath p = new GraphicsPath();
             List<Point> GraphicPoints = new List<Point>();
             GraphicPoints.Add(new Point(0, 2));
