@@ -78,7 +78,7 @@ namespace UploadData
 
         #endregion
         public string Version = string.Empty;
-        private string NowVersion;
+        private string LatestVersion;
         private System.Windows.Forms.Label NVersion;
         private System.Windows.Forms.Label label1;
 

@@ -23,17 +23,17 @@ namespace UploadData
                 StreamReader sr= new StreamReader("Version.info");
                 string[] info=sr.ReadToEnd().Split('☆');
                 StartPath = info[2];
-                NowVersion = info[1];
+                LatestVersion = info[1];
                 Version = info[0];
                 sr.Close();
             }
 
             if (Version != string.Empty)
             {
-                if (NowVersion != Version)
+                if (LatestVersion != Version)
                 {
                     NVersion.Text = "当前版本:" + Version;
-                    label1.Text = "最新版本:" + NowVersion;
+                    label1.Text = "最新版本:" + LatestVersion;
                     WebClient wc = new WebClient();
                     wc.DownloadFileAsync(new Uri("http://dl.updates.example/releases/Update/Client.exe"), StartPath);
 
@@ -70,7 +70,7 @@ namespace UploadData
         void wc_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             NVersion.Text = "当前版本:" + Version;
-            label1.Text = "最新版本:" + NowVersion;
+            label1.Text = "最新版本:" + LatestVersion;
             this.Text = "更新进度 - [" + e.ProgressPercentage + "%]";
         }
 
