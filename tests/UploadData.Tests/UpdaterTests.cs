@@ -17,19 +17,16 @@ namespace UploadData.Tests
     public class UpdateServerFixture : IDisposable
     {
         public readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        // 服务器送出的 Client.exe 所在的目录
+        public readonly string Served;
         readonly Process server;
 
         public UpdateServerFixture()
         {
+            this.Served = Directory.CreateDirectory(Path.Combine(this.Root, "releases", "Update")).FullName;
             int port;
             this.server = UpdaterTests.StartServer(this.Root, out port);
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port + "/");
-        }
-
-        // 服务器送出的 Client.exe 所在的目录
-        public string Served
-        {
-            get { return Directory.CreateDirectory(Path.Combine(this.Root, "releases", "Update")).FullName; }
         }
 
         public void Dispose()
